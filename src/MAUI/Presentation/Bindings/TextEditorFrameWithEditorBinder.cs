@@ -1,0 +1,141 @@
+using System.ComponentModel;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+
+namespace SolmeTix.MAUI.Presentation.Bindings
+{
+    public class TextEditorFrameWithEditorBinder : BindingController<Editor, ITextEditorFrame>
+    {
+        EditorKeyboardBinding _keyboardBinding;
+
+        protected override void Bind()
+        {
+            Frame.PropertyChanged += OnFramePropertyChanged;
+            // This first UpdateText call also makes the first TextChanged subscription; it is
+            // attached nowhere else.
+            UpdateText();
+            // The placeholder shows DisplayHint, but at bind only when Hint is set.
+            if (Frame.Hint != null)
+                UpdateHint();
+            View.Focused += OnViewFocusChanged;
+            View.Unfocused += OnViewFocusChanged;
+            UpdateInputType();
+            _keyboardBinding = new EditorKeyboardBinding(View, Frame);
+        }
+
+        void UpdateInputType()
+        {
+            switch (Frame.InputType)
+            {
+                case InputType.Text:
+                    View.Keyboard = Keyboard.Text;
+                    break;
+                case InputType.Number:
+                    View.Keyboard = Keyboard.Numeric;
+                    break;
+                case InputType.Phone:
+                    View.Keyboard = Keyboard.Telephone;
+                    break;
+                case InputType.Email:
+                    View.Keyboard = Keyboard.Email;
+                    break;
+                case InputType.Password:
+                    // Editor has no masking, so Password gets a plain text keyboard.
+                    View.Keyboard = Keyboard.Text;
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        protected override void Unbind()
+        {
+            _keyboardBinding?.Dispose();
+            _keyboardBinding = null;
+            Frame.PropertyChanged -= OnFramePropertyChanged;
+            View.TextChanged -= OnViewTextChanged;
+            View.Focused -= OnViewFocusChanged;
+            View.Unfocused -= OnViewFocusChanged;
+            base.Unbind();
+        }
+
+        void OnFramePropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            if (args.PropertyName == nameof(Frame.Text))
+            {
+                UpdateText();
+            }
+            else if (args.PropertyName == nameof(Frame.DisplayHint))
+            {
+                UpdateHint();
+            }
+            else if (args.PropertyName == nameof(Frame.Active))
+            {
+                UpdateText();
+            }
+            else if (args.PropertyName == nameof(Frame.DisplayText))
+            {
+                UpdateText();
+            }
+            else if (args.PropertyName == nameof(Frame.InputType))
+            {
+                UpdateInputType();
+            }
+        }
+
+        void OnViewTextChanged(object sender, Microsoft.Maui.Controls.TextChangedEventArgs e)
+        {
+            // While unfocused the editor shows DisplayText, so its changes must not be copied back
+            // into Frame.Text.
+            if (!Frame.Active) return;
+            var text = e.NewTextValue;
+            //limit text by max length
+            if (Frame.MaxLength > 0 && text.Length > Frame.MaxLength)
+            {
+                // With MaxLength 5, input "abcdefg" keeps "abcde"; writing it back raises
+                // TextChanged again with a value already within the limit. Zero or less means no
+                // limit.
+                text = text.Substring(0, Frame.MaxLength);
+                View.Text = text;
+            }
+
+            Frame.Text = text;
+        }
+
+        void UpdateText()
+        {
+            // Detached while writing so programmatic text is not pushed back into the frame;
+            // finally reattaches even if a write throws.
+            View.TextChanged -= OnViewTextChanged;
+            try
+            {
+                // Focused shows the editable Text, otherwise the formatted DisplayText; null
+                // becomes an empty string.
+                if (Frame.Active)
+                {
+                    var val = Frame.Text ?? string.Empty;
+                    View.Text = val;
+                }
+                else
+                {
+                    var val = Frame.DisplayText ?? string.Empty;
+                    View.Text = val;
+                }
+            }
+            finally
+            {
+                View.TextChanged += OnViewTextChanged;
+            }
+        }
+
+        void UpdateHint()
+        {
+            View.Placeholder = Frame.DisplayHint;
+        }
+
+        void OnViewFocusChanged(object sender, FocusEventArgs e)
+        {
+            Frame.Active = e.IsFocused;
+        }
+    }
+}
