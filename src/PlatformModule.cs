@@ -22,7 +22,7 @@ namespace SolmeTix
                 => new SolmeTix.MAUI.Services.EssentialsAppKeyValueStore());
 
             batch.Replace<ITimerFactory>(()
-                => new TimerFactory());
+                => new SolmeTix.Platform.DispatcherTimerFactory());
         }
     }
 }

@@ -15,7 +15,7 @@ namespace SolmeTix.MAUI
             batch.Replace<ILogService>(() => new ConsoleLogService());
             batch.Replace<IMainThreadDispatcher>(() => new MainThreadDispatcher());
             batch.Replace<IAppKeyValueStore>(() => new EssentialsAppKeyValueStore());
-            batch.Replace<ITimerFactory>(() => new TimerFactory());
+            batch.Replace<ITimerFactory>(() => new SolmeTix.Platform.DispatcherTimerFactory());
         }
     }
 }

@@ -15,7 +15,7 @@ public static class FrameBinderMaui
     {
         // Compares against what FrameBinder reports as bound, not oldValue, so a frame already
         // bound by other means is not bound twice.
-        var old = FrameBinder.GetBindedFrame(target);
+        var old = SolmeTix.FrameBinder.GetBindedFrame(target);
         if (old == newValue)
         {
             return;
@@ -25,12 +25,12 @@ public static class FrameBinderMaui
         {
             // Unbinding first keeps the element hooked to at most one frame; setting null only
             // unbinds.
-            FrameBinder.Unbind(target);
+            SolmeTix.FrameBinder.Unbind(target);
         }
 
         if (newValue != null)
         {
-            FrameBinder.Bind(target, newValue);
+            SolmeTix.FrameBinder.Bind(target, newValue);
         }
     }
 
