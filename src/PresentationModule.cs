@@ -11,55 +11,55 @@ namespace SolmeTix
         public override void RegisterServices(ICompositionBatch batch)
         {
             batch.RegisterController(()
-                => new PageViewModelWithPageBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.PageViewModelWithPageBinder());
             
             batch.RegisterController(()
-                => new FrameWithVisualElementBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.FrameWithVisualElementBinder());
 
             batch.RegisterController(()
-                => new TextFrameWithLabelBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.TextFrameWithLabelBinder());
 
             batch.RegisterController(()
-                => new StringWithLabelBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.StringWithLabelBinder());
 
             batch.RegisterController(()
-                => new CommandFrameWithButtonBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.CommandFrameWithButtonBinder());
 
             batch.RegisterController(()
                 => new CommandFrameWithViewBinder());
 
             batch.RegisterController(()
-                => new ButtonFrameWithButtonBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.ButtonFrameWithButtonBinder());
 
             batch.RegisterController(()
-                => new ProgressBarFrameWithActivityIndicatorBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.ProgressBarFrameWithActivityIndicatorBinder());
 
             batch.RegisterController(()
-                => new ProgressBarFrameWithProgressBarBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.ProgressBarFrameWithProgressBarBinder());
 
             batch.RegisterController(()
-                => new Base64ImageFrameWithImageBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.Base64ImageFrameWithImageBinder());
 
             batch.RegisterController(()
-                => new UriImageFrameWithImageBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.UriImageFrameWithImageBinder());
 
             batch.RegisterController(()
-                => new ByteArrayImageFrameWithImageBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.ByteArrayImageFrameWithImageBinder());
 
             batch.RegisterController(()
-                => new TextEditorFrameWithEntryBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.TextEditorFrameWithEntryBinder());
 
             batch.RegisterController(()
-                => new TextEditorFrameWithEditorBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.TextEditorFrameWithEditorBinder());
 
             batch.RegisterController(()
-                => new CheckBoxFrameWithSwitchBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.CheckBoxFrameWithSwitchBinder());
 
             batch.RegisterController(()
-                => new PageActivityController());
+                => new SolmeTix.MAUI.Presentation.Bindings.PageActivityController());
 
             batch.RegisterController(()
-                => new ButtonFrameWithMenuItemBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.ButtonFrameWithMenuItemBinder());
             
             batch.RegisterController(()
                 => new ListFrameWithCollectionViewBinder());
@@ -70,6 +70,12 @@ namespace SolmeTix
             batch.RegisterController(()
                 => new ListFrameWithLayoutBinder());
 
+            batch.RegisterController(()
+                => new ListViewFrameWithListViewBinder());
+
+            batch.RegisterController(()
+                => new ListFrameWithListViewDataSourceBinder());
+
             // The item view-model binder and the fallback for unbindable views are registered
             // after the specific frame binders; how order affects matching depends on the
             // composition batch.
@@ -77,10 +83,10 @@ namespace SolmeTix
                 => new ItemVMWithViewBinder());
 
             batch.RegisterController(()
-                => new UnbindableViewBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.UnbindableViewBinder());
 
             batch.RegisterController(() 
-                => new TextFrameWithMenuItemBinder());
+                => new SolmeTix.MAUI.Presentation.Bindings.TextFrameWithMenuItemBinder());
 
             batch.RegisterController(()
                 => new WebFrameWithWebViewBinder());

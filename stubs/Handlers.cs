@@ -57,8 +57,11 @@ namespace SolmeTix.Stubs
         {
         }
 
+        /// <summary>A navigation page's platform finishes each navigation that the page asks for.</summary>
         public virtual void Invoke(string command, object args = null)
         {
+            if (command == nameof(IStackNavigation.RequestNavigation))
+                ((IStackNavigation)VirtualView).NavigationFinished(((NavigationRequest)args).NavigationStack);
         }
 
         public void DisconnectHandler()

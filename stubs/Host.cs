@@ -2,7 +2,7 @@
 // with its dispatcher, a real MauiApp built on plain net10.0 with device stand-ins in its services
 // (IPreferences, ISecureStorage, IGeolocation), and the Application's handler with a MauiContext.
 // Tests and the example call Host.Start once and run their UI work on the main thread through
-// Host.Run, as an app's code runs on its UI thread.
+// Host.Run, as an app's code runs on its UI thread; Host.Show puts a page in a window.
 using System.Collections.Concurrent;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -61,17 +61,27 @@ namespace SolmeTix.Stubs
         public static void Run(Func<Task> work)
         {
             Task task = null;
-            Run(() => task = work());
+            Run(() => { task = work(); });
             task.GetAwaiter().GetResult();
         }
 
-        internal static void Post(Action action)
+        /// <summary>Shows the page in a new window of the app, as the platform does at start.</summary>
+        public static Window Show(Page page)
         {
-            _mainThread.Post(action);
+            var application = (HostApplication)Application.Current;
+            ViewHandlerStandIn.Attach(page);
+            application.Page = page;
+            return (Window)((IApplication)application).CreateWindow(new ActivationState(new MauiContext(App.Services)));
         }
 
         private class HostApplication : Application
         {
+            public Page Page;
+
+            protected override Window CreateWindow(IActivationState activationState)
+            {
+                return new Window(Page);
+            }
         }
 
         /// <summary>A thread that runs what is posted to it, one at a time, as a UI thread does.</summary>

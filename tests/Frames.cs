@@ -43,4 +43,68 @@ namespace SolmeTix.Tests
             Executed++;
         }
     }
+
+    public class ProgressFrame : TestFrame, IProgressBarFrame
+    {
+        private int _value;
+
+        public int Value
+        {
+            get => _value;
+            set => Set(ref _value, value);
+        }
+
+        public int MinValue { get; set; }
+
+        public int MaxValue { get; set; }
+    }
+
+    public class Base64Frame : TestFrame, IBase64ImageFrame
+    {
+        public string Source { get; set; }
+    }
+
+    public class BytesFrame : TestFrame, IByteArrayImageFrame
+    {
+        public byte[] Data { get; set; }
+    }
+
+    public class UriFrame : TestFrame, IUriImageFrame
+    {
+        private string _uri;
+
+        public string Uri
+        {
+            get => _uri;
+            set => Set(ref _uri, value);
+        }
+    }
+
+    public class CheckFrame : TestFrame, ICheckBoxFrame
+    {
+        private bool? _checked;
+
+        public bool? Checked
+        {
+            get => _checked;
+            set => Set(ref _checked, value);
+        }
+    }
+
+    public class PageFrame : TestFrame, IPageVM
+    {
+        public bool Active { get; set; }
+
+        public TextFrame Title { get; } = new TextFrame { DisplayText = "title" };
+    }
+
+    public class ManualFrame : TestFrame, IManualControlledVisibility
+    {
+        public List<bool> Applied { get; } = new List<bool>();
+
+        public void ApplyVisualState(Microsoft.Maui.Controls.VisualElement view, bool visible)
+        {
+            Applied.Add(visible);
+        }
+    }
 }

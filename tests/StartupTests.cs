@@ -32,5 +32,40 @@ namespace SolmeTix.Tests
                 Assert.Equal("two", label.Text);
             });
         }
+
+        [Fact]
+        public void AttachedPropertyAndExtensionsBindAndUnbind()
+        {
+            Host.Run(() =>
+            {
+                Bootstrapper.Run(new PresentationModule());
+                foreach (var property in new[] { MAUI.Presentation.FrameBinder.FrameProperty, MAUI.Presentation.FrameBinderMaui.FrameProperty, FrameBinderForms.FrameProperty })
+                {
+                    var first = new TextFrame { DisplayText = "first" };
+                    var second = new TextFrame { DisplayText = "second" };
+                    var label = new Label();
+                    label.SetValue(property, first);
+                    Assert.Equal("first", label.Text);
+                    Assert.Same(first, label.GetBindedFrame());
+
+                    label.SetValue(property, second);
+                    first.DisplayText = "changed";
+                    Assert.Equal("second", label.Text);
+                    Assert.Same(second, FrameBinder.GetBindedFrame(label));
+
+                    label.SetValue(property, null);
+                    Assert.False(label.IsBinded());
+                    second.DisplayText = "unbound";
+                    Assert.Equal("second", label.Text);
+                }
+
+                var view = new Label();
+                view.BindFrame(new TextFrame());
+                Assert.True(FrameBinder.IsViewBinded(view));
+                view.UnbindFrame();
+                Assert.False(view.IsBinded());
+                Assert.Null(view.GetBindedFrame());
+            });
+        }
     }
 }
