@@ -107,4 +107,65 @@ namespace SolmeTix.Tests
             Applied.Add(visible);
         }
     }
+
+    public class EditorFrame : TestFrame, ITextEditorFrame
+    {
+        private string _text;
+        private string _displayText;
+        private bool _active;
+        private InputType _inputType;
+        private EditorRequestType _returnKeyType;
+        private bool _doneToolbarRequired;
+
+        public string Text
+        {
+            get => _text;
+            set => Set(ref _text, value);
+        }
+
+        public string DisplayText
+        {
+            get => _displayText;
+            set => Set(ref _displayText, value);
+        }
+
+        public string Hint { get; set; }
+
+        public string DisplayHint { get; set; }
+
+        public bool Active
+        {
+            get => _active;
+            set => Set(ref _active, value);
+        }
+
+        public int MaxLength { get; set; }
+
+        public InputType InputType
+        {
+            get => _inputType;
+            set => Set(ref _inputType, value);
+        }
+
+        public EditorRequestType ReturnKeyType
+        {
+            get => _returnKeyType;
+            set => Set(ref _returnKeyType, value);
+        }
+
+        public bool DoneToolbarRequired
+        {
+            get => _doneToolbarRequired;
+            set => Set(ref _doneToolbarRequired, value);
+        }
+
+        public string DoneToolbarButtonName { get; set; }
+
+        public List<EditorRequestType> Requests { get; } = new List<EditorRequestType>();
+
+        public void RequestEditorAction(EditorRequestType requestType)
+        {
+            Requests.Add(requestType);
+        }
+    }
 }
