@@ -168,4 +168,69 @@ namespace SolmeTix.Tests
             Requests.Add(requestType);
         }
     }
+
+    public class Item : ItemVM
+    {
+        public Item(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+    }
+
+    public class ListFrame : TestFrame, IListFrame
+    {
+        private IEnumerable _dataSource;
+        private int[] _selectedItemsIndexes = Array.Empty<int>();
+
+        public IEnumerable DataSource
+        {
+            get => _dataSource;
+            set => Set(ref _dataSource, value);
+        }
+
+        /// <summary>A null selection reads as an empty one.</summary>
+        public int[] SelectedItemsIndexes
+        {
+            get => _selectedItemsIndexes;
+            set => Set(ref _selectedItemsIndexes, value ?? Array.Empty<int>());
+        }
+
+        public List<object> Clicks { get; } = new List<object>();
+
+        public object GetItemAtIndex(int index)
+        {
+            return DataSource.Cast<object>().ElementAt(index);
+        }
+
+        public int IndexOf(object item)
+        {
+            return DataSource.Cast<object>().ToList().IndexOf(item);
+        }
+
+        public void ItemClick(object item)
+        {
+            Clicks.Add(item);
+        }
+    }
+
+    public class Paging : IVirtuallyScrollable
+    {
+        public bool Enabled { get; set; } = true;
+
+        public int Requests { get; private set; }
+
+        public event Action<bool> NextPageLoaded;
+
+        public void RequestNextPage()
+        {
+            Requests++;
+        }
+
+        public void Loaded()
+        {
+            NextPageLoaded?.Invoke(true);
+        }
+    }
 }

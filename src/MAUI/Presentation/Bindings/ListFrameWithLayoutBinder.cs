@@ -34,6 +34,8 @@ namespace SolmeTix.MAUI.Presentation.Bindings
                 if (!(currentSelector is DataTemplateSelectorWrapper))
                 {
                     currentSelector = new DataTemplateSelectorWrapper(View);
+                    // The wrapper holds the template now; a template left set would win over it.
+                    BindableLayout.SetItemTemplate(View, null);
                     BindableLayout.SetItemTemplateSelector(View, currentSelector);
                 }
                 BindableLayout.SetItemsSource(View, Frame.DataSource);
