@@ -67,7 +67,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
     private void OnViewPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-      if (e.PropertyName == "ViewPort")
+      if (e.PropertyName == nameof(Map.VisibleRegion))
       {
         UpdateFrameViewPort();
         return;
