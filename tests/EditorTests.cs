@@ -9,19 +9,10 @@ namespace SolmeTix.Tests
     [Collection("Core")]
     public class EditorTests
     {
-        private static void Run(Action test)
-        {
-            Host.Run(() =>
-            {
-                Bootstrapper.Run(new PresentationModule());
-                test();
-            });
-        }
-
         [Fact]
         public void EntryShowsDisplayTextUntilFocusedThenEditsText()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 foreach (var view in new InputView[] { new Entry(), new Editor() })
                 {
@@ -53,7 +44,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void InputTypeSetsKeyboardAndMasking()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new EditorFrame { InputType = InputType.Password };
                 var entry = new Entry();
@@ -70,7 +61,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void ReturnKeyRequestsTheEditorAction()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new EditorFrame { ReturnKeyType = EditorRequestType.Search };
                 var entry = new Entry();
@@ -103,7 +94,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void DoneToolbarRunsTheEditorActionOnce()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new EditorFrame { ReturnKeyType = EditorRequestType.Next };
                 var editor = new Editor();
@@ -139,7 +130,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void DoneToolbarTitleIsTranslatedAndFollowsTheLanguage()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var culture = Language.CurrentCulture;
                 try

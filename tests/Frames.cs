@@ -6,6 +6,28 @@ using SolmeTix;
 
 namespace SolmeTix.Tests
 {
+    /// <summary>Runs a test on the host's main thread, after the start-up of an app with the presentation module.</summary>
+    public static class App
+    {
+        public static void Run(Action test)
+        {
+            Stubs.Host.Run(() =>
+            {
+                Bootstrapper.Run(new PresentationModule());
+                test();
+            });
+        }
+
+        public static void Run(Func<Task> test)
+        {
+            Stubs.Host.Run(async () =>
+            {
+                Bootstrapper.Run(new PresentationModule());
+                await test();
+            });
+        }
+    }
+
     /// <summary>The app's frames, as small as the tests need them.</summary>
     public abstract class TestFrame : IFrame
     {

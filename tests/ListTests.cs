@@ -9,15 +9,6 @@ namespace SolmeTix.Tests
     {
         private static readonly Item[] Items = { new Item("a"), new Item("b"), new Item("c") };
 
-        private static void Run(Action test)
-        {
-            Host.Run(() =>
-            {
-                Bootstrapper.Run(new PresentationModule());
-                test();
-            });
-        }
-
         /// <summary>An item view made from the view's template as the platform makes it.</summary>
         private static View ItemView(ItemsView view, object item)
         {
@@ -30,7 +21,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void CollectionViewShowsItemsSelectionTapsAndPages()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new ListFrame { DataSource = new List<Item>(Items) };
                 var other = new ListFrame { DataSource = new List<Item> { new Item("x") } };
@@ -75,7 +66,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void CarouselPositionFollowsSelection()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new ListFrame { DataSource = new List<Item>(Items), SelectedItemsIndexes = new[] { 2 } };
                 var view = new CarouselView { ItemTemplate = new DataTemplate(() => new Label()) };
@@ -91,7 +82,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void LayoutMakesOneBoundViewPerItem()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new ListFrame { DataSource = new List<Item>(Items) };
                 var layout = new VerticalStackLayout();
@@ -110,7 +101,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void ListViewShowsItemsSelectionAndTaps()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new ListFrame { DataSource = new ObservableCollection<Item>(Items) };
                 var view = new ListView { ItemTemplate = new DataTemplate(() => new TextCell()) };

@@ -36,9 +36,8 @@ namespace SolmeTix.Tests
         [Fact]
         public void AttachedPropertyAndExtensionsBindAndUnbind()
         {
-            Host.Run(() =>
+            App.Run(() =>
             {
-                Bootstrapper.Run(new PresentationModule());
                 foreach (var property in new[] { MAUI.Presentation.FrameBinder.FrameProperty, MAUI.Presentation.FrameBinderMaui.FrameProperty, FrameBinderForms.FrameProperty })
                 {
                     var first = new TextFrame { DisplayText = "first" };

@@ -6,19 +6,10 @@ namespace SolmeTix.Tests
     [Collection("Core")]
     public class ViewTests
     {
-        private static void Run(Action test)
-        {
-            Host.Run(() =>
-            {
-                Bootstrapper.Run(new PresentationModule());
-                test();
-            });
-        }
-
         [Fact]
         public void TextFollowsDisplayText()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new TextFrame { DisplayText = "a" };
                 var label = new Label();
@@ -43,7 +34,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void CommandsRunOnClickAndTap()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new TextFrame();
                 var button = new Button();
@@ -71,7 +62,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void StateSetsEnabledAndVisible()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new TextFrame { State = FrameState.Disabled };
                 var label = new Label();
@@ -95,9 +86,8 @@ namespace SolmeTix.Tests
         [Fact]
         public void ProgressRunsTheIndicatorAndAnimatesTheBar()
         {
-            Host.Run(async () =>
+            App.Run(async () =>
             {
-                Bootstrapper.Run(new PresentationModule());
                 var frame = new ProgressFrame { MinValue = 10, MaxValue = 60, Value = 30 };
                 var indicator = new ActivityIndicator();
                 var bar = new ProgressBar();
@@ -120,7 +110,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void ImagesComeFromBase64BytesAndUris()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var bytes = new byte[] { 1, 2, 3 };
                 var image = new Image();
@@ -150,7 +140,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void SwitchAndCheckedFollowEachOther()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var frame = new CheckFrame();
                 var view = new Switch { IsToggled = true };
@@ -167,9 +157,8 @@ namespace SolmeTix.Tests
         [Fact]
         public void PageGetsItsFrameAndUnbindsItsViewsWhenPopped()
         {
-            Host.Run(async () =>
+            App.Run(async () =>
             {
-                Bootstrapper.Run(new PresentationModule());
                 var navigation = new NavigationPage(new ContentPage());
                 Host.Show(navigation);
 
@@ -206,7 +195,7 @@ namespace SolmeTix.Tests
         [Fact]
         public void UnbindableViewIsToldWhenUnbound()
         {
-            Run(() =>
+            App.Run(() =>
             {
                 var view = new UnbindableLabel();
                 view.BindFrame(new TextFrame());

@@ -9,9 +9,8 @@ namespace SolmeTix.Tests
         [Fact]
         public void WebViewShowsTheFrameAndIsDrivenThroughTheManager()
         {
-            Host.Run(async () =>
+            App.Run(async () =>
             {
-                Bootstrapper.Run(new PresentationModule());
                 var frame = new WebFrame { Url = new Uri("https://a.example/"), Content = "<p>content</p>" };
                 var view = new WebView();
                 ViewHandlerStandIn.Attach(view);
@@ -64,9 +63,8 @@ namespace SolmeTix.Tests
         [Fact]
         public void PullRefreshesTheFrameUntilItHasRefreshed()
         {
-            Host.Run(async () =>
+            App.Run(async () =>
             {
-                Bootstrapper.Run(new PresentationModule());
                 var frame = new Refreshable();
                 var results = new List<RefreshResultEnum>();
                 frame.OnRefreshed += results.Add;
