@@ -170,7 +170,8 @@ namespace SolmeTix.Tests
                 items.Add(second);
                 items.Remove(first);
                 Assert.Same(pin, Assert.Single(map.Pins));
-                await Task.Delay(200);
+                for (var i = 0; i < 100 && map.Pins[0] == pin; i++)
+                    await Task.Delay(20);
                 Assert.Equal("two", Assert.Single(map.Pins).Label);
 
                 frame.DataSource = null;

@@ -101,7 +101,7 @@ namespace SolmeTix.Tests
 
                 frame.Value = 60;
                 Assert.Equal(0.4, bar.Progress, 3);
-                for (var i = 0; i < 50 && bar.Progress < 1; i++)
+                for (var i = 0; i < 100 && bar.Progress < 1; i++)
                     await Task.Delay(20);
                 Assert.Equal(1, bar.Progress, 3);
             });

@@ -28,6 +28,8 @@ namespace SolmeTix.Tests
                 view.Navigated += (sender, e) => pages.Add(e.Result + " " + e.Url);
                 Assert.Equal("https://a.example/", Assert.IsType<UrlWebViewSource>(view.Source).Url);
 
+                frame.Content = "<p>changed</p>";
+                Assert.Equal("<p>changed</p>", Assert.IsType<HtmlWebViewSource>(view.Source).Html);
                 frame.Content = null;
                 Assert.Equal("", Assert.IsType<HtmlWebViewSource>(view.Source).Html);
                 frame.Url = new Uri("https://b.example/");
@@ -41,8 +43,8 @@ namespace SolmeTix.Tests
                 stop = true;
                 frame.Url = new Uri("https://c.example/");
                 Assert.False(web.IsLoading());
-                Assert.Equal(Enumerable.Repeat(true, 6), loading);
-                Assert.Equal(new[] { "Success data:text/html,", "Success https://b.example/", "Success data:text/html,", "Success https://b.example/", "Success https://b.example/", "Cancel https://c.example/" }, pages);
+                Assert.Equal(Enumerable.Repeat(true, 7), loading);
+                Assert.Equal(new[] { "Success data:text/html,<p>changed</p>", "Success data:text/html,", "Success https://b.example/", "Success data:text/html,", "Success https://b.example/", "Success https://b.example/", "Cancel https://c.example/" }, pages);
                 Assert.False(web.CanGoForward());
 
                 Assert.Equal("3", await web.EvaluateJavascript("1 + 2"));
