@@ -29,11 +29,9 @@ namespace Foundation
 {
     public class NSObject : IDisposable
     {
-        public bool Disposed { get; private set; }
-
+        /// <summary>Releases the native object; nothing is held here.</summary>
         public void Dispose()
         {
-            Disposed = true;
         }
     }
 }
