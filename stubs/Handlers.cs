@@ -51,10 +51,14 @@ namespace SolmeTix.Stubs
         public virtual void SetVirtualView(IElement view)
         {
             VirtualView = view;
+            UpdateValue(nameof(IEntry.ReturnType));
         }
 
+        /// <summary>An Entry's text field takes the return key of the same name as its ReturnType.</summary>
         public virtual void UpdateValue(string property)
         {
+            if (property == nameof(IEntry.ReturnType) && VirtualView is IEntry entry && PlatformView is UIKit.UITextField field)
+                field.ReturnKeyType = Enum.Parse<UIKit.UIReturnKeyType>(entry.ReturnType.ToString());
         }
 
         /// <summary>A navigation page's platform finishes each navigation that the page asks for.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the iOS toolkit (UIKit, Foundation, CoreGraphics), which exists only on an iOS
 // host: the members that the editors' keyboard binding calls, kept plain. A finger's press on a
-// bar button is UIBarButtonItem.Press, which the host's touch stand-in calls.
+// bar button is UIBarButtonItem.Press, which whoever plays the finger (a test) calls.
 using System;
 
 namespace CoreGraphics

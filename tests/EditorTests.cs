@@ -147,6 +147,11 @@ namespace SolmeTix.Tests
                     Assert.Equal("Fertig", button.Title);
                     Language.TranslationEnabled = false;
                     Assert.Equal("Готово", button.Title);
+
+                    var search = new Entry();
+                    ViewHandlerStandIn.Attach(search);
+                    search.BindFrame(new EditorFrame { DoneToolbarRequired = true, ReturnKeyType = EditorRequestType.Search });
+                    Assert.Equal("Search", DoneButton(search).Title);
                 }
                 finally
                 {

@@ -28,6 +28,7 @@ namespace SolmeTix.Tests
                 var paging = new Paging();
                 frame.ExtendBy<IVirtuallyScrollable>(paging);
                 var view = new CollectionView { ItemTemplate = new DataTemplate(() => new Label()) };
+                new CollectionView().BindFrame(new ListFrame { DataSource = new List<string> { "s" } });
                 view.BindFrame(frame);
                 new CollectionView().BindFrame(other);
                 Assert.Same(frame.DataSource, view.ItemsSource);
@@ -84,7 +85,8 @@ namespace SolmeTix.Tests
         {
             App.Run(() =>
             {
-                var frame = new ListFrame { DataSource = new List<Item>(Items) };
+                var rows = new ObservableCollection<Item>(Items);
+                var frame = new ListFrame { DataSource = rows };
                 var layout = new VerticalStackLayout();
                 BindableLayout.SetItemTemplate(layout, new DataTemplate(() => new Label()));
                 layout.BindFrame(frame);
@@ -93,7 +95,11 @@ namespace SolmeTix.Tests
                 frame.DataSource = new List<Item> { Items[0] };
                 Assert.Equal(new[] { Items[0] }, layout.Children.Select(x => ((Element)x).GetBindedFrame()));
 
+                frame.DataSource = rows;
                 layout.UnbindFrame();
+                Assert.Empty(layout.Children);
+                rows.Add(new Item("d"));
+                rows.Insert(0, new Item("e"));
                 Assert.Empty(layout.Children);
             });
         }

@@ -78,7 +78,7 @@ public class CollectionViewFrameWithListViewBinder : BindingController<Collectio
     private void OnItemTapped(Messages.ItemVmTappedMessage item)
     {
         // Taps from items outside this frame's data source are ignored.
-        if (((IDataSourceProvider)Frame).DataSource.Cast<ItemVM>().Any(x => x == item.ItemVM))
+        if (((IDataSourceProvider)Frame).DataSource.OfType<ItemVM>().Any(x => x == item.ItemVM))
             Frame.ItemClick(item.ItemVM);
     }
 }

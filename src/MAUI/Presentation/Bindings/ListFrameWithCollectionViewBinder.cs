@@ -109,7 +109,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
         {
             // Every list binder receives the message, so only the list that holds the tapped item
             // acts on it.
-            if(!Frame.DataSource.Cast<ItemVM>().Any(x => x == item.ItemVM))
+            if(!Frame.DataSource.OfType<ItemVM>().Any(x => x == item.ItemVM))
             {
                 return;
             }

@@ -18,6 +18,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
         protected override void Unbind()
         {
+            BindableLayout.SetItemsSource(View, null);
             View.Children.Clear();
             base.Unbind();
         }
