@@ -27,8 +27,8 @@ namespace SolmeTix
         private void UpdateDataSource()
         {
             // The wrapper is installed only once; wrapping it again would nest wrappers on every
-            // data source change.
-            if (!(View.ItemTemplate is DataTemplateSelectorWrapper))
+            // data source change. A list with no template keeps the platform's default cells.
+            if (View.ItemTemplate != null && !(View.ItemTemplate is DataTemplateSelectorWrapper))
                 View.ItemTemplate = new DataTemplateSelectorWrapper(View);
             View.ItemsSource = Frame.DataSource;
         }

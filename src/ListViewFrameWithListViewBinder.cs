@@ -49,9 +49,9 @@ namespace SolmeTix
         private void OnViewSelectedItemChanged(object sender, SelectedItemChangedEventArgs e)
         {
             if (IsSelectedItemsEquals()) return;
-            // Clearing the selection writes null, not an empty array.
+            // Clearing the selection writes an empty array, which the checks above read.
             Frame.SelectedItemsIndexes = View.SelectedItem == null
-                ? null
+                ? new int[0]
                 : new[] { Frame.IndexOf(View.SelectedItem) };
         }
 

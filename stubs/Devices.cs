@@ -75,6 +75,9 @@ namespace SolmeTix.Stubs
     {
         public Location Position { get; set; }
 
+        /// <summary>The last request for a reading, with the accuracy and timeout asked for.</summary>
+        public GeolocationRequest LastRequest { get; private set; }
+
         public bool IsListeningForeground => false;
 
         public bool IsEnabled => true;
@@ -90,6 +93,7 @@ namespace SolmeTix.Stubs
 
         public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken)
         {
+            LastRequest = request;
             return Task.FromResult(Position);
         }
 

@@ -212,11 +212,10 @@ namespace SolmeTix.Tests
             set => Set(ref _dataSource, value);
         }
 
-        /// <summary>A null selection reads as an empty one.</summary>
         public int[] SelectedItemsIndexes
         {
             get => _selectedItemsIndexes;
-            set => Set(ref _selectedItemsIndexes, value ?? Array.Empty<int>());
+            set => Set(ref _selectedItemsIndexes, value);
         }
 
         public List<object> Clicks { get; } = new List<object>();

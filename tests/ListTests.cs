@@ -28,7 +28,9 @@ namespace SolmeTix.Tests
                 var paging = new Paging();
                 frame.ExtendBy<IVirtuallyScrollable>(paging);
                 var view = new CollectionView { ItemTemplate = new DataTemplate(() => new Label()) };
-                new CollectionView().BindFrame(new ListFrame { DataSource = new List<string> { "s" } });
+                var plain = new CollectionView();
+                plain.BindFrame(new ListFrame { DataSource = new List<string> { "s" } });
+                Assert.Null(plain.ItemTemplate);
                 view.BindFrame(frame);
                 new CollectionView().BindFrame(other);
                 Assert.Same(frame.DataSource, view.ItemsSource);
@@ -120,8 +122,15 @@ namespace SolmeTix.Tests
                 view.SelectedItem = Items[0];
                 Assert.Equal(new[] { 0 }, frame.SelectedItemsIndexes);
 
+                view.SelectedItem = null;
+                Assert.Empty(frame.SelectedItemsIndexes);
+
                 view.NotifyRowTapped(1, cell);
                 Assert.Equal(new object[] { Items[1] }, frame.Clicks);
+
+                var plain = new ListView();
+                plain.BindFrame(new ListFrame { DataSource = new List<string> { "s" } });
+                Assert.Equal("s", ((TextCell)((ITemplatedItemsView<Cell>)plain).TemplatedItems[0]).Text);
             });
         }
     }

@@ -43,9 +43,9 @@ namespace SolmeTix.Tests
         {
             Run(async () =>
             {
-                Host.Geolocation.Position = new Microsoft.Maui.Devices.Sensors.Location(52.5, 13.4);
                 foreach (var service in new[] { Service<ILocationService>.GetInstance(), new MAUI.Services.EssentialsLocationService() })
                 {
+                    Host.Geolocation.Position = new Microsoft.Maui.Devices.Sensors.Location(52.5, 13.4);
                     var before = DateTime.Now;
                     var location = await service.TryGetLocation(1000);
                     Assert.Equal(new Location(52.5, 13.4), location);
@@ -55,6 +55,10 @@ namespace SolmeTix.Tests
                     Assert.Throws<NotSupportedException>(() => service.LocationChanged += () => { });
                     Assert.Throws<NotSupportedException>(() => service.StateChanged += () => { });
                     Assert.Throws<NotSupportedException>(() => service.CreateListener());
+                    Assert.Equal(TimeSpan.FromSeconds(1), Host.Geolocation.LastRequest.Timeout);
+
+                    Host.Geolocation.Position = null;
+                    Assert.True((await service.TryGetLocation(1000)).Undefined);
                 }
             });
         }
@@ -99,7 +103,7 @@ namespace SolmeTix.Tests
                         timer.Dispose();
                 }, null, 50, 20);
                 var background = factory.CreateAndStartBackgroundTimer(timer => backgroundTicks++, "state", 50, 20);
-                factory.CreateAndStartBackgroundTimer(timer => onceTicks++, null, 20, -1);
+                factory.CreateAndStartBackgroundTimer(timer => onceTicks++, null, 0, -1);
                 Assert.Empty(mainTicks);
                 Assert.Equal("state", background.State);
 

@@ -48,6 +48,7 @@ namespace SolmeTix.Tests
                 Assert.False(web.CanGoForward());
 
                 Assert.Equal("3", await web.EvaluateJavascript("1 + 2"));
+                Assert.Null(await web.EvaluateJavascript("null"));
             });
         }
 

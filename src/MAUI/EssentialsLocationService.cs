@@ -44,12 +44,14 @@ namespace SolmeTix.MAUI
         }
 
         /// <summary>
-        /// The timeout argument is not passed to the request; the accuracy chosen in the
-        /// constructor is.
+        /// Asks with the accuracy chosen in the constructor and the timeout in ms; gives
+        /// Location.Unknown when the device has no location.
         /// </summary>
         public async Task<Location> TryGetLocation(int timeout)
         {
-            var location = await Geolocation.GetLocationAsync(new GeolocationRequest(_accuracy));
+            var location = await Geolocation.GetLocationAsync(new GeolocationRequest(_accuracy, TimeSpan.FromMilliseconds(timeout)));
+            if (location == null)
+                return Location.Unknown;
             // Local time, recorded only after a successful fetch.
             LastLocationUpdateTime = DateTime.Now;
             // Caches the result in Location as well as returning it.

@@ -36,9 +36,9 @@ namespace SolmeTix.Platform
             {
                 _callback = callback;
                 _period = period;
-                // The first tick comes after dueTime; Start then repeats every period, or with
-                // period -1 fires once and disposes.
-                if (dueTime > 0)
+                // The first tick comes after dueTime (-1 never starts); Start then repeats every
+                // period, or with period -1 fires once and disposes.
+                if (dueTime >= 0)
                 {
                     Application.Current.Dispatcher.StartTimer(TimeSpan.FromMilliseconds(dueTime), () =>
                     {

@@ -41,7 +41,9 @@ public class EssentialsLocationService : ILocationService
 
     public async Task<Location> TryGetLocation(int timeout)
     {
-        var res = await Geolocation.GetLocationAsync(new GeolocationRequest(_accuracy));
+        var res = await Geolocation.GetLocationAsync(new GeolocationRequest(_accuracy, TimeSpan.FromMilliseconds(timeout)));
+        if (res == null)
+            return Location.Unknown;
         // The timestamp is taken after the await completes, so it marks when the reading arrived,
         // not when it was requested, and it is in local time.
         LastLocationUpdateTime = DateTime.Now;

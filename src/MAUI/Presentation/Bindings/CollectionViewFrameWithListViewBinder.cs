@@ -51,9 +51,9 @@ public class CollectionViewFrameWithListViewBinder : BindingController<Collectio
         if (IsSelectedItemsEquals())
             return;
 
-        // Clearing the view selection writes null, not an empty array, to the frame.
+        // Clearing the view selection writes an empty array to the frame.
         Frame.SelectedItemsIndexes = View.SelectedItem == null 
-            ? null 
+            ? new int[0] 
             : new int[] {((IDataSourceProvider)Frame).IndexOf(View.SelectedItem)};
     }
 

@@ -43,7 +43,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
         private void OnDataSourceChanged()
         {
-            if(!(View.ItemTemplate is DataTemplateSelectorWrapper))
+            if(View.ItemTemplate != null && !(View.ItemTemplate is DataTemplateSelectorWrapper))
             {
                 View.ItemTemplate = new DataTemplateSelectorWrapper(View);
             }
@@ -74,10 +74,10 @@ namespace SolmeTix.MAUI.Presentation.Bindings
                 return;
             }
 
-            // Writes null when nothing is selected, but the checks above call .Any() on
-            // SelectedItemsIndexes, so the frame has to give back an empty array, not null.
+            // Writes an empty array when nothing is selected, since the checks above call .Any()
+            // on SelectedItemsIndexes.
             Frame.SelectedItemsIndexes = View.SelectedItem == null
-                ? null
+                ? new int[0]
                 : new[] { Frame.IndexOf(View.SelectedItem) };
         }
 

@@ -17,8 +17,8 @@ public class ListFrameWithCollectionViewDataSourceBinder : BindingController<Col
     private void UpdateDataSource()
     {
         // Wraps the template only once, so the wrapper never captures an earlier wrapper as its
-        // parent.
-        if (View.ItemTemplate is not DataTemplateSelectorWrapper)
+        // parent. A view with no template keeps the platform's default item views.
+        if (View.ItemTemplate != null && View.ItemTemplate is not DataTemplateSelectorWrapper)
             View.ItemTemplate = new DataTemplateSelectorWrapper(View);
 
         View.ItemsSource = ((IDataSourceProvider)Frame).DataSource;

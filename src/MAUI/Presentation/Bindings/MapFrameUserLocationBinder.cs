@@ -25,6 +25,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
       {
         Service<ILocationService>.GetInstance().LocationChanged -= OnLocationChanged;
       }
+      _subscribed = false;
 
       base.Unbind();
     }

@@ -33,6 +33,8 @@ namespace SolmeTix.MAUI.Presentation.Bindings
         protected override void Unbind()
         {
             Frame.PropertyChanged -= OnPropertyChanged;
+            View.Navigating -= ViewOnNavigating;
+            View.Navigated -= ViewOnNavigated;
             base.Unbind();
         }
 
@@ -89,8 +91,8 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
         Task<string> IWebManager.EvaluateJavascript(string javascript)
         {
-            // The script result is converted to a string in a continuation.
-            return View.EvaluateJavaScriptAsync(javascript).ContinueWith((task) => task.Result.ToString());
+            // The script result is converted to a string in a continuation; no result stays null.
+            return View.EvaluateJavaScriptAsync(javascript).ContinueWith((task) => task.Result?.ToString());
         }
 
         string IWebManager.GetPageTitle()
