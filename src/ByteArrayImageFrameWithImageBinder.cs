@@ -43,7 +43,7 @@ namespace SolmeTix
             var imageSource = new StreamImageSource
             {
                 Stream = cancel =>
-                            Task<Stream>.Factory.StartNew(() => new MemoryStream(Frame.Data), cancel)
+                            Task<Stream>.Factory.StartNew(() => new MemoryStream(Frame.Data ?? new byte[0]), cancel)
             };
             View.Source = imageSource;  
 

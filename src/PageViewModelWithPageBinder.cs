@@ -69,6 +69,7 @@ namespace SolmeTix
             View.BindingContext = null;
 
             Microsoft.Maui.Controls.Application.Current.ModalPopped -= OnPageModalPopped;
+            View.PropertyChanged -= OnPageParentChanged;
             if (_navigationPage != null)
                 _navigationPage.Popped -= OnPagePopped;
 

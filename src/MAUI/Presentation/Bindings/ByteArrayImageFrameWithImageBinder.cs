@@ -46,11 +46,11 @@ namespace SolmeTix.MAUI.Presentation.Bindings
             }
 
             // The stream reads Frame.Data when the image loads, not now, so it gets whatever bytes
-            // the frame holds at that moment. Each load gets its own MemoryStream, so disposing
-            // one does not affect later loads.
+            // the frame holds at that moment, none if it is null by then. Each load gets its own
+            // MemoryStream, so disposing one does not affect later loads.
             var image = new StreamImageSource()
             {
-                Stream = (cancel) => Task<Stream>.Factory.StartNew(() => new MemoryStream(Frame.Data),cancel)
+                Stream = (cancel) => Task<Stream>.Factory.StartNew(() => new MemoryStream(Frame.Data ?? new byte[0]),cancel)
             };
 
             View.Source = image;

@@ -43,8 +43,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
         /// <summary>View and Frame are valid at this point and bind could go on.</summary>
         protected override void Bind()
         {
-            // A new recognizer is made on each bind. Unbind only unhooks its handler, so the
-            // recognizer stays in the view's GestureRecognizers list.
+            // A new recognizer is made on each bind; Unbind takes it off the view again.
             _tapGesture = new TapGestureRecognizer();
 
             _tapGesture.Tapped += OnTap;
@@ -54,6 +53,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
         protected override void Unbind()
         {
             _tapGesture.Tapped -= OnTap;
+            View.GestureRecognizers.Remove(_tapGesture);
             base.Unbind();
         }
 

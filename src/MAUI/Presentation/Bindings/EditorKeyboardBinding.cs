@@ -152,10 +152,10 @@ namespace SolmeTix.MAUI.Presentation.Bindings
         {
             get
             {
-                // Go maps to Continue. Any value not listed gets the system default key.
+                // Any value not listed gets the system default key.
                 return _frame.ReturnKeyType switch
                 {
-                    EditorRequestType.Go => UIReturnKeyType.Continue,
+                    EditorRequestType.Go => UIReturnKeyType.Go,
                     EditorRequestType.Next => UIReturnKeyType.Next,
                     EditorRequestType.Done => UIReturnKeyType.Done,
                     EditorRequestType.Search => UIReturnKeyType.Search,

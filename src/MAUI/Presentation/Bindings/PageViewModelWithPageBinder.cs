@@ -66,6 +66,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
         protected override void Unbind()
         {
             Application.Current.ModalPopped -= OnPageModalPopped;
+            View.PropertyChanged -= OnPageParentChanged;
             if (_navigationPage != null)
                 _navigationPage.Popped -= OnPagePopped;
             base.Unbind();
