@@ -49,18 +49,16 @@ namespace SolmeTix
             imageSource.Stream = cancel =>
                             Task<Stream>.Factory.StartNew(() =>
                                 {
-                                    string file = Frame.Source;
+                                    string source = Frame.Source;
 
-                                    if (file == null)
+                                    if (source == null)
                                     {
                                         // An empty stream covers a Source that was cleared before
                                         // the task ran.
                                         return new MemoryStream();
                                     }
 
-                                    byte[] data = Convert.FromBase64String(file);
-                            
-                                    return new MemoryStream(data);
+                                    return new MemoryStream(Convert.FromBase64String(source));
                                 }, cancel);
 
             View.Source = imageSource;  

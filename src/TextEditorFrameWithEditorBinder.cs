@@ -137,14 +137,12 @@ namespace SolmeTix
             {
                 if (Frame.Active)
                 {
-                    var text = Frame.Text ?? string.Empty;
-                    View.Text = text;
+                    View.Text = Frame.Text ?? string.Empty;
                     return;
                 }
                 else
                 {
-                    var displayText = Frame.DisplayText ?? string.Empty;
-                    View.Text = displayText;
+                    View.Text = Frame.DisplayText ?? string.Empty;
                 }
             }
             finally

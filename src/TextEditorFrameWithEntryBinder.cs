@@ -184,17 +184,14 @@ namespace SolmeTix
 			View.TextChanged -= OnViewTextChanged;
 			try
 			{
-                string text;
 				if (Frame.Active)
 				{
 					// Null is shown as an empty string.
-					text = Frame.Text ?? string.Empty;
-					View.Text = text;
+					View.Text = Frame.Text ?? string.Empty;
 					return;
 				}
 
-				text = Frame.DisplayText ?? string.Empty;
-				View.Text = text;
+				View.Text = Frame.DisplayText ?? string.Empty;
 			}
 			finally
 			{

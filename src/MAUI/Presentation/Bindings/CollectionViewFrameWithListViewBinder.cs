@@ -29,7 +29,7 @@ public class CollectionViewFrameWithListViewBinder : BindingController<Collectio
 
     private void OnDataSourceChanged()
     {
-        View.ItemsSource = ((IDataSourceProvider)Frame).DataSource;
+        View.ItemsSource = Frame.DataSource;
 
         OnFrameSelectedItemsChanged();
     }
@@ -43,7 +43,7 @@ public class CollectionViewFrameWithListViewBinder : BindingController<Collectio
         if (Frame.SelectedItemsIndexes.Length == 0)
             View.SelectedItem = null;
         else
-            View.SelectedItem = ((IDataSourceProvider)Frame).GetItemAtIndex(Frame.SelectedItemsIndexes.FirstOrDefault());
+            View.SelectedItem = Frame.GetItemAtIndex(Frame.SelectedItemsIndexes.FirstOrDefault());
     }
 
     private void ViewOnSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -54,7 +54,7 @@ public class CollectionViewFrameWithListViewBinder : BindingController<Collectio
         // Clearing the view selection writes an empty array to the frame.
         Frame.SelectedItemsIndexes = View.SelectedItem == null 
             ? new int[0] 
-            : new int[] {((IDataSourceProvider)Frame).IndexOf(View.SelectedItem)};
+            : new int[] {Frame.IndexOf(View.SelectedItem)};
     }
 
     /// <summary>
@@ -72,13 +72,13 @@ public class CollectionViewFrameWithListViewBinder : BindingController<Collectio
         if (Frame.SelectedItemsIndexes.Length > 1)
             return false;
 
-        return View.SelectedItem == ((IDataSourceProvider)Frame).GetItemAtIndex(Frame.SelectedItemsIndexes[0]);
+        return View.SelectedItem == Frame.GetItemAtIndex(Frame.SelectedItemsIndexes[0]);
     }
 
     private void OnItemTapped(Messages.ItemVmTappedMessage item)
     {
         // Taps from items outside this frame's data source are ignored.
-        if (((IDataSourceProvider)Frame).DataSource.OfType<ItemVM>().Any(x => x == item.ItemVM))
+        if (Frame.DataSource.OfType<ItemVM>().Any(x => x == item.ItemVM))
             Frame.ItemClick(item.ItemVM);
     }
 }

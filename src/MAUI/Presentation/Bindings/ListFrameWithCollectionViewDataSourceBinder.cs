@@ -21,7 +21,7 @@ public class ListFrameWithCollectionViewDataSourceBinder : BindingController<Col
         if (View.ItemTemplate != null && View.ItemTemplate is not DataTemplateSelectorWrapper)
             View.ItemTemplate = new DataTemplateSelectorWrapper(View);
 
-        View.ItemsSource = ((IDataSourceProvider)Frame).DataSource;
+        View.ItemsSource = Frame.DataSource;
     }
 
     /// <summary>

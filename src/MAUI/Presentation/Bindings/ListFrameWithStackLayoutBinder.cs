@@ -13,33 +13,33 @@ public class ListFrameWithStackLayoutBinder : BindingController<StackLayout, ILi
 {
     protected override void Bind()
     {
-        SubscribeOnPropertyChanged((INotifyPropertyChanged)base.Frame, "DataSource", UpdateDataSource);
+        SubscribeOnPropertyChanged(Frame, "DataSource", UpdateDataSource);
         UpdateDataSource();
     }
 
     protected override void Unbind()
     {
-        base.View.Children.Clear();
+        View.Children.Clear();
         base.Unbind();
     }
 
     private void UpdateDataSource()
     {
-        base.View.Children.Clear();
+        View.Children.Clear();
         // A null data source leaves the stack empty rather than failing.
-        if (((IDataSourceProvider)base.Frame).DataSource == null)
+        if (Frame.DataSource == null)
         {
             return;
         }
 
-        DataTemplate? itemTemplate = BindableLayout.GetItemTemplate(base.View);
+        DataTemplate? itemTemplate = BindableLayout.GetItemTemplate(View);
         if (itemTemplate == null)
         {
             throw new InvalidOperationException("ItemTemplate must be set in XAML.");
         }
 
         // Each item gets a fresh view from the template.
-        foreach (object item in ((IDataSourceProvider)base.Frame).DataSource)
+        foreach (object item in Frame.DataSource)
         {
             View view = (View)itemTemplate.CreateContent();
             view.BindingContext = item;
@@ -50,7 +50,7 @@ public class ListFrameWithStackLayoutBinder : BindingController<StackLayout, ILi
                 view.SetBinding(FrameBinder.FrameProperty, ".");
             }
 
-            base.View.Children.Add(view);
+            View.Children.Add(view);
         }
     }
 }

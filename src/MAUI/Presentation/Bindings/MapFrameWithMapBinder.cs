@@ -84,7 +84,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
       // Dividing and multiplying by MAX_LEVEL cancels out, so this only truncates the model's zoom
       // level to an integer.
-      var zoomLevel = (int)(Frame.ZoomLevel / (double)MAX_LEVEL * MAX_LEVEL);
+      var zoomLevel = (int)(Frame.ZoomLevel / MAX_LEVEL * MAX_LEVEL);
       View.SetRegion(Frame.Center, zoomLevel );
     }
 
@@ -192,9 +192,8 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
     Pin CreatePin(object item)
     {
-      if (item is IMapPinFrame)
+      if (item is IMapPinFrame mapItem)
       {
-        var mapItem = item as IMapPinFrame;
         var pin = new Pin
         {
           Label = mapItem.Title,

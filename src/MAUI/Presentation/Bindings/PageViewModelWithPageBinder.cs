@@ -57,10 +57,9 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
         void UnbindPageAndChildren()
         {
-            var page = View;
-            page.BindingContext = null;
+            View.BindingContext = null;
             // Unbind child views too
-            page.UnbindAllChildren();
+            View.UnbindAllChildren();
         }
 
         protected override void Unbind()

@@ -113,13 +113,11 @@ namespace SolmeTix.MAUI.Presentation.Bindings
                 // becomes an empty string.
                 if (Frame.Active)
                 {
-                    var val = Frame.Text ?? string.Empty;
-                    View.Text = val;
+                    View.Text = Frame.Text ?? string.Empty;
                 }
                 else
                 {
-                    var val = Frame.DisplayText ?? string.Empty;
-                    View.Text = val;
+                    View.Text = Frame.DisplayText ?? string.Empty;
                 }
             }
             finally
