@@ -67,8 +67,8 @@ namespace System
             {
                 var child = children[i];
                 if (child is T) return (T)child;
-                var childTemplate = FindChild<T>(child);
-                if (childTemplate != null) return childTemplate;
+                var childOfChild = FindChild<T>(child);
+                if (childOfChild != null) return childOfChild;
             }
 
             return null;

@@ -36,16 +36,16 @@ namespace SolmeTix
 
         private void SetupNavigationPage()
         {
-            Element? pParent = View.Parent;
+            Element? element = View.Parent;
             // Walks up to the nearest NavigationPage ancestor. If none is found, only modal pops
             // trigger an unbind.
-            while (pParent != null)
+            while (element != null)
             {
-                if (pParent is NavigationPage) break;
-                pParent = pParent.Parent;
+                if (element is NavigationPage) break;
+                element = element.Parent;
             }
 
-            _navigationPage = pParent as NavigationPage;
+            _navigationPage = element as NavigationPage;
 
             if (_navigationPage != null)
                 _navigationPage.Popped += OnPagePopped;

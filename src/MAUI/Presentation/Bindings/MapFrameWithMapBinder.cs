@@ -211,7 +211,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
 
     void OnFrameItemsCollectionChanged()
     {
-      // Coalesces bursts of collection changes into one refresh about 10 units later instead of
+      // Coalesces bursts of collection changes into one refresh about 10 ms later instead of
       // one per change.
       if(_refreshScheduled)
       {

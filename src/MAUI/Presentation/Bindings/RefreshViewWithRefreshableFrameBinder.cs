@@ -21,7 +21,7 @@ namespace SolmeTix.MAUI.Presentation.Bindings
             Frame.StartRefresh();
         }
 
-        void FrameOnRefreshed(RefreshResultEnum obj)
+        void FrameOnRefreshed(RefreshResultEnum result)
         {
             View.IsRefreshing = false;
         }
